@@ -1,5 +1,4 @@
 using System;
-using Evdanix.Common.Data;
 using System.Collections.Specialized;
 using Evdanix.Common.DBReflector.Collections;
 
