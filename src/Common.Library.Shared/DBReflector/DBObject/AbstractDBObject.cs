@@ -72,7 +72,7 @@ namespace Evdanix.Common.DBReflector
 			{
 				if( _Id <= 0 )
 				{
-					DBObjectHelper.PopulateId(this);
+					_Id = DBObjectHelper.PopulateId(this);
 				}
 				return _Id; 
 			}
@@ -186,9 +186,9 @@ namespace Evdanix.Common.DBReflector
 		{
 			get
 			{
-				return null;
+				return _dependsOn;
 			}
-			set { }
+			set { _dependsOn = value; }
 
 		}
 

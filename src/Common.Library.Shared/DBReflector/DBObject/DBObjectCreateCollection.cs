@@ -54,7 +54,11 @@ namespace Evdanix.Common.DBReflector.DataAccess
 		/// <returns>Index</returns>
 		public int IndexOf ( IDBObject dbObject ) 
 		{	 
-			return (List.IndexOf(dbObject)); 		
+			for( int i = 0; i < List.Count; i++ )
+			{
+				if( this[i].DBObject.Equals(dbObject) ){ return i; }
+			}
+			return -1;
 		}
 
 		public void Insert(int index, object value)
@@ -68,7 +72,8 @@ namespace Evdanix.Common.DBReflector.DataAccess
 		/// <param name="dbObject">Database object instance</param>
 		public void Remove ( IDBObject dbObject )
 		{
-			List.Remove(dbObject);
+			int index = IndexOf(dbObject);
+			if( index >= 0 ){ List.RemoveAt(index); }
 		}
 
 		public static DBObjectCreateCollection ConvertCollection( DBObjectCollection collection)

@@ -518,11 +518,6 @@ namespace Evdanix.Common.DBReflector.DataAccess
     Default_DataSet_Name,
     parms 
             );
-                    if ( ds == null || ds.Tables == null || ds.Tables[0] == null || ds.Tables[0].Rows == null || ds.Tables[0].Rows.Count <= 0 )
-                    {
-                        string err = "Unable to get id for object [" + name + "]";
-                        throw new System.ApplicationException( err );
-                    }
             if ( ds == null || ds.Tables == null || ds.Tables[0] == null || ds.Tables[0].Rows == null || ds.Tables[0].Rows.Count <= 0 ||
                         ds.Tables[ 0 ].Rows[ 0 ] == null || ds.Tables[ 0 ].Rows[ 0 ][ "id" ] == null )
                 return -1;
