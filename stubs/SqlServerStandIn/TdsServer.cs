@@ -33,24 +33,12 @@ namespace SqlServerStandIn
             listener.Start();
             new Thread(() =>
             {
-                try
+                while (true)
                 {
-                    while (true)
-                    {
-                        TcpClient client = listener.AcceptTcpClient();
-                        new Thread(() => Serve(client)) { IsBackground = true }.Start();
-                    }
-                }
-                catch (SocketException)
-                {
-                    // stopped
+                    TcpClient client = listener.AcceptTcpClient();
+                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
                 }
             }) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            listener.Stop();
         }
 
         void Serve(TcpClient client)
@@ -87,9 +75,9 @@ namespace SqlServerStandIn
                         Send(stream, reply.ToArray());
                     }
                 }
-                catch (Exception e) when (e is IOException || e is InvalidDataException || e is EndOfStreamException)
+                catch (Exception)
                 {
-                    // the client went away or sent what this stand-in does not read
+                    // the client went away, or sent what this stand-in does not read: close its connection
                 }
             }
         }
