@@ -86,15 +86,17 @@ namespace DBReflector.Tests
         public void ReadsDatesOfProceduresAndTables()
         {
             DateTime before = DateTime.Now.AddSeconds(-1);
-            string connectionString = TestDatabase.Start(Customer, GetNames);
+            string connectionString = TestDatabase.Start(Customer, "CREATE TABLE T (A int)", GetNames);
 
             IDBObject procedure = new StoredProcedure(new DBReflectorDataManager(connectionString)) { Name = "GetNames" };
             IDBObject table = DBObjectFactory.BuildDBObject(connectionString, DBObjectType.Table, "Customer");
+            DataSet info = new DataManager(connectionString).GetDataSet(SqlConsts.Procedure_DBReflectorGetTableInfo, "TableInfo", new Hashtable { { "@tableName", "Customer" } });
 
             Assert.InRange(procedure.Created, before, DateTime.Now);
             Assert.InRange(procedure.LastAltered, before, DateTime.Now);
             Assert.InRange(table.Created, before, DateTime.Now);
             Assert.InRange(table.LastAltered, before, DateTime.Now);
+            Assert.Equal("Customer", info.Tables[0].Rows.Cast<DataRow>().Single()["Name"]);
         }
 
         [Fact]

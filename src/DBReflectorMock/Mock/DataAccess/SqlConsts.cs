@@ -226,7 +226,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
 		        obj.refdate			as [LastAltered],
 		        obj.crdate			as [Created]
 	        From sysobjects obj
-	        Where obj.[name]='tableName' and obj.xtype='U'
+	        Where obj.[name]=@tableName and obj.xtype='U'
           ";
 
     }
