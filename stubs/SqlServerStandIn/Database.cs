@@ -63,8 +63,8 @@ namespace SqlServerStandIn
         const RegexOptions Options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
         const string DropProcedure = "DBReflectorDropDBObject";
 
-        readonly Dictionary<string, DbObject> procedures = new Dictionary<string, DbObject>(StringComparer.OrdinalIgnoreCase);
-        readonly Dictionary<string, DbObject> tables = new Dictionary<string, DbObject>(StringComparer.OrdinalIgnoreCase);
+        Dictionary<string, DbObject> procedures = new Dictionary<string, DbObject>(StringComparer.OrdinalIgnoreCase);
+        Dictionary<string, DbObject> tables = new Dictionary<string, DbObject>(StringComparer.OrdinalIgnoreCase);
         readonly object gate = new object();
         int lastId;
 
@@ -102,6 +102,27 @@ namespace SqlServerStandIn
                 }
                 string body = Regex.Match(Bare(procedure.Text), @"^CREATE\s+PROC(?:EDURE)?\s+\S+.*?\bAS\b(.*)$", Options).Groups[1].Value;
                 return Run(body, parameters);
+            }
+        }
+
+        /// <summary>
+        /// What the database holds now, for Restore to put back when a transaction rolls back
+        /// </summary>
+        public object Save()
+        {
+            lock (gate)
+            {
+                return new[] { new Dictionary<string, DbObject>(procedures, procedures.Comparer), new Dictionary<string, DbObject>(tables, tables.Comparer) };
+            }
+        }
+
+        public void Restore(object saved)
+        {
+            lock (gate)
+            {
+                var copies = (Dictionary<string, DbObject>[])saved;
+                procedures = copies[0];
+                tables = copies[1];
             }
         }
 

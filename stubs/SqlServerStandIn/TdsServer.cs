@@ -1,5 +1,5 @@
 // Stand-in for Microsoft SQL Server, which these machines cannot run: the part of the TDS protocol that
-// System.Data.SqlClient needs (prelogin without encryption, any login, SQL batches, RPC calls, result sets, errors).
+// System.Data.SqlClient needs (prelogin without encryption, any login, SQL batches, RPC calls, result sets, errors, transactions).
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -48,6 +48,7 @@ namespace SqlServerStandIn
                 try
                 {
                     NetworkStream stream = client.GetStream();
+                    object saved = null;
                     while (ReadMessage(stream, out byte type, out byte[] message))
                     {
                         var reply = new MemoryStream();
@@ -67,6 +68,9 @@ namespace SqlServerStandIn
                                 break;
                             case 0x03:
                                 Rpc(w, message);
+                                break;
+                            case 0x0e:
+                                saved = Transaction(w, message, saved);
                                 break;
                             case 0x06:
                                 WriteDone(w, 0xfd, 0x0020, 0);
@@ -178,6 +182,28 @@ namespace SqlServerStandIn
             {
                 Reply(w, () => Database.Call(procedure, parameters), true);
             }
+        }
+
+        /// <summary>
+        /// Begins, commits or rolls back the connection's transaction; a rollback puts back what the database
+        /// held at its begin. Returns what is saved while the transaction is open
+        /// </summary>
+        object Transaction(BinaryWriter w, byte[] message, object saved)
+        {
+            ushort request = BitConverter.ToUInt16(message, BitConverter.ToInt32(message, 0));
+            if (request == 8)
+            {
+                Database.Restore(saved);
+            }
+            else if (request != 5 && request != 7)
+            {
+                throw new InvalidDataException("Transaction request " + request + " is not read by this stand-in");
+            }
+            // ENVCHANGE begin (8), commit (9) or rollback (10): the transaction's descriptor as new or old value
+            w.Write(new byte[] { 0xe3, 11, 0, (byte)(request == 5 ? 8 : request + 2) });
+            w.Write(request == 5 ? new byte[] { 8, 1, 0, 0, 0, 0, 0, 0, 0, 0 } : new byte[] { 0, 8, 1, 0, 0, 0, 0, 0, 0, 0 });
+            WriteDone(w, 0xfd, 0, 0);
+            return request == 5 ? Database.Save() : null;
         }
 
         static string ReadValue(BinaryReader r)

@@ -144,6 +144,8 @@ namespace DBReflector.Tests
             creator.CreateDBObject(DBObjectFactory.BuildDBObject("Procedure", "GetNames", GetNames), DBCreateOptions.CreateNonExisting);
             creator.CreateDBObjects(new ArrayList { Offline("Second") }, DBCreateOptions.CreateAlways);
             creator.CreateDBObjects(requests);
+            IDBObject broken = DBObjectFactory.BuildDBObject("Procedure", "GetNames", "CREATE PROCEDUR GetNames AS SELECT 1");
+            Assert.ThrowsAny<System.Data.Common.DbException>(() => creator.CreateDBObject(broken, DBCreateOptions.CreateAlways));
 
             var data = new DBReflectorDataManager(connectionString);
             Assert.Equal(GetNames, data.GetStoredProcDefinition("GetNames"));

@@ -121,11 +121,16 @@ namespace Evdanix.Common.DBReflector.DataAccess
 				throw new ApplicationException("Trying to create a database object, but there is no definition for it");
 			}
 
-			// first drop the existing object
-			dMan.DropDBObject(obj);
+			// drop and create in one transaction, so that a definition that fails leaves the existing object
+			using( System.Transactions.TransactionScope scope = new System.Transactions.TransactionScope() )
+			{
+				// first drop the existing object
+				dMan.DropDBObject(obj);
 
-			// then run the statment
-			dMan.ExectueNonQuery(obj.Definition);
+				// then run the statment
+				dMan.ExectueNonQuery(obj.Definition);
+				scope.Complete();
+			}
 		}
 
 		private void CreateNewer( IDBObject obj )
