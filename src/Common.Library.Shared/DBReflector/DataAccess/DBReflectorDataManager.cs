@@ -85,12 +85,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
         /// </summary>
         public System.Collections.Specialized.StringCollection GetAllTableNames()
         {
-            System.Data.DataSet dsAllTables = this.GetDataSet( @"
-	            Select		TABLE_NAME			as [TableName]
-	            From INFORMATION_SCHEMA.TABLES with (nolock)
-	            Where TABLE_TYPE = 'BASE TABLE'
-	            Order by TABLE_NAME asc
-            ",
+            System.Data.DataSet dsAllTables = this.GetDataSet( SqlConsts.Procedure_DBReflectorGetAllTableNames,
              Default_DataSet_Name,
              null
             );
@@ -234,54 +229,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
             table.Columns = new ColumnCollection();
             System.Collections.IDictionary parms = new System.Collections.Hashtable();
             parms.Add( "@TableName" , table.Name );
-            System.Data.DataSet dsColumns = this.GetDataSet( @"
-            Select	col.TABLE_NAME			AS [TableName],
-			            col.COLUMN_NAME			as [ColumnName],
-			            col.ORDINAL_POSITION	as [OrdinalPosition],
-			            col.COLUMN_NAME			as [ColumnName],
-
-            --			Case
-            --				When exists( 
-            --						Select * from INFORMATION_SCHEMA.TABLE_CONSTRAINTS const with (nolock)
-            --						left join INFORMATION_SCHEMA.KEY_COLUMN_USAGE usage on usage.TABLE_NAME=const.TABLE_NAME
-            --						Where const.TABLE_NAME=@tableName and usage.COLUMN_NAME=col.COLUMN_NAME and const.CONSTRAINT_TYPE='PRIMARY KEY' )
-            --				Then	'True'
-            --				Else	'False'
-            --			End						as [IsPrimaryKey],
-
-			            Case
-				            When usage.CONSTRAINT_NAME is not null then 'True'
-				            Else	'False'
-			            End						as [IsPrimaryKey],			
-
-			            Case
-				            When col.Is_Nullable='YES' Then 'True'
-				            Else 'False'
-			            End						as [IsNullable],
-			            col.DATA_TYPE			as [DataType],
-			            col.CHARACTER_MAXIMUM_LENGTH as [CharacterMaxLen],			
-            --usage.CONSTRAINT_NAME,
-            --usage.*,
-            --tCon.*,
-			            --col.*,
-			            'end'
-	            From INFORMATION_SCHEMA.COLUMNS col with (nolock)
-            --	left join INFORMATION_SCHEMA.KEY_COLUMN_USAGE keyCol on keyCol.COLUMN_NAME=col.COLUMN_NAME and keyCol.TABLE_NAME=col.TABLE_NAME
-            --	left join INFORMATION_SCHEMA.TABLE_CONSTRAINTS tCon on tCon.TABLE_NAME=col.TABLE_NAME and tCon.CONSTRAINT_NAME=keyCol.CONSTRAINT_NAME
-
-	            left join INFORMATION_SCHEMA.TABLE_CONSTRAINTS tCon 
-		            on tCon.TABLE_NAME=col.TABLE_NAME 
-		            --and tCon.CONSTRAINT_NAME=keyCol.CONSTRAINT_NAME
-		            and tCon.CONSTRAINT_TYPE='PRIMARY KEY'
-
-	            left join INFORMATION_SCHEMA.KEY_COLUMN_USAGE usage 
-		            on	usage.TABLE_NAME=@tableName
-			            and usage.COLUMN_NAME=col.COLUMN_NAME
-			            and usage.CONSTRAINT_NAME=tCon.CONSTRAINT_NAME
-            		
-	            Where col.TABLE_NAME=@tableName
-	            Order by col.ORDINAL_POSITION asc	
-            ",
+            System.Data.DataSet dsColumns = this.GetDataSet( SqlConsts.Procedure_DBReflectorGetTableColumns,
             "Columns",
             parms 
             );
@@ -313,17 +261,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
             System.Collections.IDictionary parms = new System.Collections.Hashtable();
             parms.Add( "@ProcName" , procName );           
             
-            System.Data.DataSet dsResults = this.GetDataSet( @"
-            DECLARE @id int
-            DECLARE @name nvarchar(128)
-            SELECT @id =id, @name=name FROM [sysobjects] WHERE type = 'p' AND schema_ver = 0 AND name =@ProcName
-            --SELECT @id
-            SELECT 
-	            @id			as [ID],
-	            @name		as [Name],
-	            [text]		as [Definition]
-            FROM syscomments WHERE id=@id
-            ",
+            System.Data.DataSet dsResults = this.GetDataSet( SqlConsts.Procedure_DBReflectorGetProcedureDef,
                 Default_DataSet_Name,
                 parms 
 
@@ -351,36 +289,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
             {
                 case DBObjectType.Procedure :
                     parms.Add( "@ProcName" , dbObject.Name );
-                System.Data.DataSet ds = this.GetDataSet( @"
-            SELECT
-	            rout.ROUTINE_NAME	as [Name],
-	            --ROUTINE_TYPE	as [Type],
-	            CASE(rout.ROUTINE_TYPE)
-		            WHEN 'FUNCTION'	THEN 'Function'
-		            WHEN 'PROCEDURE' THEN 'Procedure'
-		            ELSE 'Unknown'
-	            END				as [Type],
-	            rout.LAST_ALTERED	as [LastAltered],
-	            rout.CREATED			as [Created],
-	            obj.id			as [Id]
-            FROM INFORMATION_SCHEMA.ROUTINES rout
-            join sysobjects obj on obj.name=rout.ROUTINE_NAME
-            WHERE rout.ROUTINE_NAME = @ProcName
-
-            /*
-            SELECT
-	            ROUTINE_NAME	as [Name],
-	            --ROUTINE_TYPE	as [Type],
-	            CASE(ROUTINE_TYPE)
-		            WHEN 'FUNCTION'	THEN 'Function'
-		            WHEN 'PROCEDURE' THEN 'Procedure'
-		            ELSE 'Unknown'
-	            END				as [Type],
-	            LAST_ALTERED	as [LastAltered],
-	            CREATED			as [Created]
-            FROM INFORMATION_SCHEMA.ROUTINES
-            */
-            ",
+                System.Data.DataSet ds = this.GetDataSet( SqlConsts.Procedure_DBReflectorGetProcedureInfo,
                 "Results",
                 parms 
                 );
@@ -391,14 +300,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
                     break;
                 case DBObjectType.Table:
                 parms.Add("@tableName" , dbObject.Name );
-                System.Data.DataSet dsInfo = this.GetDataSet( @"
-	        Select
-		        obj.[name]			as [Name],
-		        obj.refdate			as [LastAltered],
-		        obj.crdate			as [Created]
-	        From sysobjects obj
-	        Where obj.[name]=@tableName and obj.xtype='U'
-          ",
+                System.Data.DataSet dsInfo = this.GetDataSet( SqlConsts.Procedure_DBReflectorGetTableInfo,
                     "TableInfo",
                     parms 
                 );
@@ -535,36 +437,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
 
             System.Collections.IDictionary parms = new System.Collections.Hashtable();
             parms.Add( "@ProcName" , name );
-            System.Data.DataSet dsResults = this.GetDataSet( @"
-            SELECT
-	            rout.ROUTINE_NAME	as [Name],
-	            --ROUTINE_TYPE	as [Type],
-	            CASE(rout.ROUTINE_TYPE)
-		            WHEN 'FUNCTION'	THEN 'Function'
-		            WHEN 'PROCEDURE' THEN 'Procedure'
-		            ELSE 'Unknown'
-	            END				as [Type],
-	            rout.LAST_ALTERED	as [LastAltered],
-	            rout.CREATED			as [Created],
-	            obj.id			as [Id]
-            FROM INFORMATION_SCHEMA.ROUTINES rout
-            join sysobjects obj on obj.name=rout.ROUTINE_NAME
-            WHERE rout.ROUTINE_NAME = @ProcName
-
-            /*
-            SELECT
-	            ROUTINE_NAME	as [Name],
-	            --ROUTINE_TYPE	as [Type],
-	            CASE(ROUTINE_TYPE)
-		            WHEN 'FUNCTION'	THEN 'Function'
-		            WHEN 'PROCEDURE' THEN 'Procedure'
-		            ELSE 'Unknown'
-	            END				as [Type],
-	            LAST_ALTERED	as [LastAltered],
-	            CREATED			as [Created]
-            FROM INFORMATION_SCHEMA.ROUTINES
-            */
-            ",
+            System.Data.DataSet dsResults = this.GetDataSet( SqlConsts.Procedure_DBReflectorGetProcedureInfo,
                 "Results",
                 parms 
                 );
