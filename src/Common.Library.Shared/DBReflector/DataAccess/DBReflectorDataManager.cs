@@ -70,11 +70,9 @@ namespace Evdanix.Common.DBReflector.DataAccess
             if ( dsResults != null && dsResults.Tables != null && dsResults.Tables.Count > 0 )
             {
                 System.Data.DataTable table = dsResults.Tables[ 0 ];
-                IDBObject dbObj;
                 foreach ( System.Data.DataRow row in table.Rows )
                 {
-                    dbObj = this.BuildStorecProcFromRow( row );
-                    ret.Add( dbObj );
+                    ret.Add( this.BuildStoredProcFromRow( row ) );
                 }
             }
             return ret;
@@ -83,25 +81,22 @@ namespace Evdanix.Common.DBReflector.DataAccess
         /// <summary>
         /// Returns a collection of the names of all table defined in this database
         /// </summary>
-        public System.Collections.Specialized.StringCollection GetAllTableNames()
+        public StringCollection GetAllTableNames()
         {
             System.Data.DataSet dsAllTables = this.GetDataSet( SqlConsts.Procedure_DBReflectorGetAllTableNames,
              Default_DataSet_Name,
              null
             );
-            System.Collections.Specialized.StringCollection allTables
-                = new StringCollection();
+            StringCollection allTables = new StringCollection();
             if ( DataHelper.IsNullOrEmpty( dsAllTables ) || DataHelper.IsNullOrEmpty( dsAllTables.Tables[ 0 ] ) )
                 return allTables;
             System.Data.DataTable table = dsAllTables.Tables[ 0 ];
-            string tableName;
             foreach ( System.Data.DataRow dr in table.Rows )
             {
                 if ( !DataHelper.IsNullOrEmpty( dr ) && !DataHelper.IsNullOrEmptyObject( dr[ DBReflectorStrings.TableNameStr ] )
                     && ( !dr[ DBReflectorStrings.TableNameStr ].ToString().Trim().Equals( string.Empty ) ))
                 {
-                    tableName = dr[ DBReflectorStrings.TableNameStr ].ToString().Trim();
-                    allTables.Add( tableName );
+                    allTables.Add( dr[ DBReflectorStrings.TableNameStr ].ToString().Trim() );
                 }
             }
             return allTables;
@@ -118,8 +113,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
         {
             if ( type == DBObjectType.Procedure )
                 return this.GetProcedureFromDB( name );
-            string error = "The type: " + DBObjectTypeHelper.GetString( type ) + " is not supported yet";
-            throw new System.ApplicationException( error );
+            throw new System.ApplicationException( "The type: " + DBObjectTypeHelper.GetString( type ) + " is not supported yet" );
         }
 
         /// <summary>
@@ -153,8 +147,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
                 default:
                     throw new System.ApplicationException("Trying to find id for unsupported type: " + DBObjectTypeHelper.GetString(type));
             }
-            return ( ( id > 0 ) );
-                
+            return id > 0;
         }
 
         /// <summary>
@@ -163,11 +156,8 @@ namespace Evdanix.Common.DBReflector.DataAccess
         /// <param name="dbObject">The IDBObject to fill</param>
         public void PopulateDefinition( IDBObject dbObject )
         {
-            DBObjectType type = dbObject.Type;
-            if ( type == DBObjectType.Procedure )
+            if ( dbObject.Type == DBObjectType.Procedure )
                 dbObject.Definition = this.GetStoredProcDefinition( dbObject.Name );
-            else
-                return;
         }
 
 
@@ -179,8 +169,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
         {
             if ( dbObject == null )
                 throw new System.ApplicationException( "Trying to find id of a null db object" );
-            string dbObjName = dbObject.Name;
-            if ( dbObjName == null || dbObjName.Trim().Equals( string.Empty ) )
+            if ( dbObject.Name == null || dbObject.Name.Trim().Equals( string.Empty ) )
                 throw new System.ApplicationException( "Trying to find id of a db object that has an empty name" );
             return this.GetId( dbObject.Type, dbObject.Name );           
         }
@@ -238,12 +227,11 @@ namespace Evdanix.Common.DBReflector.DataAccess
             if ( DataHelper.IsNullOrEmpty(dsColumns) || DataHelper.IsNullOrEmpty(dsColumns.Tables[0]) )
                 return;   
 
-            IColumn col;
             foreach (System.Data.DataRow dr in dsColumns.Tables[0].Rows )
             {
                 if ( ! DataHelper.IsNullOrEmpty( dr ) )
                 {
-                    col = DBObjectFactory.BuildColumnFromRow(dr);
+                    IColumn col = DBObjectFactory.BuildColumnFromRow(dr);
                     if (col != null)
                         table.Columns.Add(col);
                 }
@@ -290,7 +278,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
                 case DBObjectType.Procedure :
                     parms.Add( "@ProcName" , dbObject.Name );
                 System.Data.DataSet ds = this.GetDataSet( SqlConsts.Procedure_DBReflectorGetProcedureInfo,
-                "Results",
+                Default_DataSet_Name,
                 parms 
                 );
 
@@ -333,8 +321,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
                 case DBObjectType.View:
                     return this.FindViewId( name );
                 case DBObjectType.Other:
-                    string tempErr = "Type: " + DBObjectTypeHelper.GetString( type ) + " not supported yet";
-                    throw new ApplicationException( tempErr );
+                    throw new ApplicationException( "Type: " + DBObjectTypeHelper.GetString( type ) + " not supported yet" );
                 default :
                     throw new ApplicationException( "Unrecognized type: " + DBObjectTypeHelper.GetString( type ) );
             }
@@ -438,7 +425,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
             System.Collections.IDictionary parms = new System.Collections.Hashtable();
             parms.Add( "@ProcName" , name );
             System.Data.DataSet dsResults = this.GetDataSet( SqlConsts.Procedure_DBReflectorGetProcedureInfo,
-                "Results",
+                Default_DataSet_Name,
                 parms 
                 );
 
@@ -446,10 +433,10 @@ namespace Evdanix.Common.DBReflector.DataAccess
                 || dsResults.Tables[0] == null || dsResults.Tables[0].Rows == null || dsResults.Tables[0].Rows.Count <= 0 
                 || dsResults.Tables[0].Rows[0] == null )
                 return null;
-            return this.BuildStorecProcFromRow( dsResults.Tables[ 0 ].Rows[ 0 ] );
+            return this.BuildStoredProcFromRow( dsResults.Tables[ 0 ].Rows[ 0 ] );
         }
 
-        protected IDBObject BuildStorecProcFromRow( System.Data.DataRow dr )
+        protected IDBObject BuildStoredProcFromRow( System.Data.DataRow dr )
         {
             if ( dr == null )
                 return null;
@@ -469,7 +456,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
                 lastAltered = System.Convert.ToDateTime( dr[ "LastAltered" ] );
             IDBObject ret = new StoredProcedure( this, name, created, lastAltered );
             ret.Id = id;
-            ret.DBObjectHelper = (IDBObjetDataHelper)this;
+            ret.DBObjectHelper = this;
             return ret;
         }
 
@@ -487,7 +474,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
             System.Collections.IDictionary parms = new System.Collections.Hashtable();
             parms.Add( "@Name" , obj.Name );
             parms.Add( "@Type" , objType );
-            this.ExecuteNonQueryProc("DBReflectorDropDBObject", parms );
+            this.ExecuteNonQueryProc( SqlConsts.sp_DropDBObject, parms );
         }
     }
 
