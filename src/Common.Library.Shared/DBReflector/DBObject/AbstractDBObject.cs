@@ -41,8 +41,8 @@ namespace Evdanix.Common.DBReflector
 			// set all the datetime fields to
 			// 1790 so we can know if this
 			// database object is not fully
-			Created = DateTime.Parse("01/01/1790");
-			LastAltered = DateTime.Parse("01/01/1790");
+			Created = DateTime.Parse(SqlConsts.DEFAULT_DATE);
+			LastAltered = DateTime.Parse(SqlConsts.DEFAULT_DATE);
 		}
 
 		/// <summary>
@@ -57,8 +57,8 @@ namespace Evdanix.Common.DBReflector
 			// set all the datetime fields to
 			// 1790 so we can know if this
 			// database object is not fully
-			Created = DateTime.Parse("01/01/1790");
-			LastAltered = DateTime.Parse("01/01/1790");
+			Created = DateTime.Parse(SqlConsts.DEFAULT_DATE);
+			LastAltered = DateTime.Parse(SqlConsts.DEFAULT_DATE);
 
 			DBObjectHelper = helper;
 		}
@@ -97,7 +97,7 @@ namespace Evdanix.Common.DBReflector
 			{
 				// Make sure that
 				// the created field has been populated
-                if (_created.CompareTo(Convert.ToDateTime("01/01/1790").AddYears(1)) < 0 && DBObjectHelper != null)
+                if (_created.CompareTo(Convert.ToDateTime(SqlConsts.DEFAULT_DATE).AddYears(1)) < 0 && DBObjectHelper != null)
 				{
 					// check the type, some types are not populated in 
 					// these manner so it doesn't make sense to try to populate it
@@ -123,7 +123,7 @@ namespace Evdanix.Common.DBReflector
 			get 
 			{
 				// Make sure that this object has been populated
-                if (_lastAltered.CompareTo(Convert.ToDateTime("01/01/1790").AddYears(1)) < 0 && DBObjectHelper != null)
+                if (_lastAltered.CompareTo(Convert.ToDateTime(SqlConsts.DEFAULT_DATE).AddYears(1)) < 0 && DBObjectHelper != null)
 				{
 					// check the type, some types are not populated in 
 					// these manner so it doesn't make sense to try to populate it
@@ -201,8 +201,8 @@ namespace Evdanix.Common.DBReflector
 				throw new ApplicationException(msg);
 			}
 
-			_lastAltered = DateTime.Parse("01/01/1790");
-			_created = DateTime.Parse("01/01/1790");
+			_lastAltered = DateTime.Parse(SqlConsts.DEFAULT_DATE);
+			_created = DateTime.Parse(SqlConsts.DEFAULT_DATE);
 			Definition = String.Empty;
 
 			DBObjectHelper.PopulateCreated(this);
