@@ -1,5 +1,5 @@
 // Stand-in for Microsoft SQL Server, which these machines cannot run: the one in-memory database that it serves.
-// It carries out CREATE PROCEDURE, CREATE TABLE, the catalog queries that DBReflector sends and calls of the
+// It carries out CREATE PROCEDURE, CREATE FUNCTION, CREATE TABLE, the catalog queries that DBReflector sends and calls of the
 // procedures created in it. It is not a database engine: anything else is a syntax error.
 using System.Text.RegularExpressions;
 
@@ -48,6 +48,7 @@ namespace SqlServerStandIn
             public string Name;
             public string Text;
             public DateTime Created = DateTime.Now;
+            public bool Function;
             public List<Column> Columns;
         }
 
@@ -133,10 +134,12 @@ namespace SqlServerStandIn
             {
                 return null;
             }
-            Match create = Regex.Match(bare, @"^CREATE\s+PROC(?:EDURE)?\s+([^\s(]+)", Options);
+            Match create = Regex.Match(bare, @"^CREATE\s+(PROC(?:EDURE)?|FUNCTION)\s+([^\s(]+)", Options);
             if (create.Success)
             {
-                Add(procedures, create.Groups[1].Value).Text = sql.Trim();
+                DbObject routine = Add(procedures, create.Groups[2].Value);
+                routine.Text = sql.Trim();
+                routine.Function = create.Groups[1].Value.Equals("FUNCTION", StringComparison.OrdinalIgnoreCase);
                 return null;
             }
             create = Regex.Match(bare, @"^CREATE\s+TABLE\s+([^\s(]+)\s*\(", Options);
@@ -237,7 +240,9 @@ namespace SqlServerStandIn
             {
                 case "INFORMATION_SCHEMA.ROUTINES":
                     result = new ResultSet("SSDDI", "Name", "Type", "LastAltered", "Created", "Id");
-                    result.Rows.AddRange(procs.Select(p => new object[] { p.Name, "Procedure", p.Created, p.Created, p.Id }));
+                    string routineType = Regex.Match(bare, @"ROUTINE_TYPE\s*=\s*'(\w+)'", Options).Groups[1].Value;
+                    result.Rows.AddRange(procs.Where(p => routineType.Length == 0 || p.Function == routineType.Equals("FUNCTION", StringComparison.OrdinalIgnoreCase))
+                        .Select(p => new object[] { p.Name, p.Function ? "Function" : "Procedure", p.Created, p.Created, p.Id }));
                     return result;
                 case "INFORMATION_SCHEMA.TABLES":
                     result = new ResultSet("S", "TableName");
@@ -265,7 +270,8 @@ namespace SqlServerStandIn
                     return result;
                 case "SYSOBJECTS":
                     string type = Value(parameters, Regex.Match(bare, @"CASE\s*\(\s*@(\w+)", Options).Groups[1].Value) ?? "";
-                    IEnumerable<DbObject> objects = Regex.IsMatch(type, "^(PROCEDURE|P)$", Options) ? procs
+                    IEnumerable<DbObject> objects = Regex.IsMatch(type, "^(PROCEDURE|P)$", Options) ? procs.Where(p => !p.Function)
+                        : Regex.IsMatch(type, "^(FUNCTION|F|FN)$", Options) ? procs.Where(p => p.Function)
                         : Regex.IsMatch(type, "^(TABLE|T|U)$", Options) ? tabs : Enumerable.Empty<DbObject>();
                     result = new ResultSet("I", "id");
                     result.Rows.AddRange(objects.Select(o => new object[] { o.Id }));
