@@ -24,7 +24,8 @@ AS
 		            begin
 			            Declare @ErrorMessage varchar(500)
 			            Set @ErrorMessage = 'Dropping of database object type [' + @Type + '] Not supported'
-			            RaisError(@ErrorMessage,10,1,@Type)
+			            RaisError(@ErrorMessage,16,1,@Type)
+			            return
 		            end
 
 		            EXEC (@DropSql)

@@ -25,7 +25,8 @@ namespace DBReflector.Tests
         public void ListsStoredProcedures()
         {
             DateTime before = DateTime.Now.AddSeconds(-1);
-            var data = new DBReflectorDataManager(TestDatabase.Start(GetNames, "CREATE PROCEDURE [dbo].[Other] AS SELECT 1"));
+            var data = new DBReflectorDataManager(TestDatabase.Start(GetNames, "CREATE PROCEDURE [dbo].[Other] AS SELECT 1",
+                "CREATE FUNCTION Twice (@n int) RETURNS int AS BEGIN RETURN @n * 2 END"));
 
             IDBObject[] procedures = data.GetAllStoredProcedures().Cast<IDBObject>().OrderBy(p => p.Name).ToArray();
 
@@ -80,6 +81,7 @@ namespace DBReflector.Tests
             Assert.Equal(((IDBObject)data.GetAllStoredProcedures()[0]).Id, procedure.Id);
             Assert.True(table.Id > 0 && table.Id != procedure.Id);
             Assert.True(data.DoesObjectExistInDB("Procedure", "GetNames"));
+            Assert.Equal(0, Offline("A").Id);
         }
 
         [Fact]
@@ -166,6 +168,7 @@ namespace DBReflector.Tests
             Assert.Equal(DBCreateOptions.NeverCreate, DBCreateOptionsHelper.GetType("Never create"));
             Assert.Equal(DBCreateOptions.Undefined, DBCreateOptionsHelper.GetType("sometimes"));
             Assert.Equal("Create newer only", DBCreateOptionsHelper.GetDescription(DBCreateOptions.CreateNewer));
+            Assert.Equal("Undefined", DBCreateOptionsHelper.GetDescription(DBCreateOptions.Undefined));
         }
 
         [Fact]
@@ -174,7 +177,7 @@ namespace DBReflector.Tests
             IDBObject b = Offline("B"), newA = Offline("A");
             var objects = new DBObjectCollection();
             objects.Add(Offline("A"));
-            objects.Add(Offline("A"));
+            int skipped = objects.Add(Offline("A"));
             objects.Add(newA, true);
             var others = new DBObjectCollection();
             others.Add(b);
@@ -185,6 +188,7 @@ namespace DBReflector.Tests
             int indexOfB = requests.IndexOf(Offline("B"));
             requests.Remove(Offline("A"));
 
+            Assert.Equal(-1, skipped);
             Assert.Same(newA, objects[0]);
             Assert.Equal(1, objects.Count);
             Assert.Equal(new[] { newA, b }, merged.Cast<IDBObject>());
@@ -192,6 +196,7 @@ namespace DBReflector.Tests
             Assert.Equal(1, requests.Count);
             Assert.True(requests.Contains(new DBObjectCreate(Offline("B"), DBCreateOptions.CreateNonExisting)));
             Assert.Equal(DBCreateOptions.CreateAlways, DBObjectCreateCollection.ConvertCollection(merged, DBCreateOptions.CreateAlways)[1].CreateOptions);
+            Assert.Equal(-1, new DBObjectCreateCollection { new DBObjectCreate() }.IndexOf(b));
         }
 
         [Fact]
@@ -207,6 +212,8 @@ namespace DBReflector.Tests
             Assert.Equal(new DBObjectCreate(Offline("A"), DBCreateOptions.CreateAlways), new DBObjectCreate(Offline("A"), DBCreateOptions.CreateAlways));
             Assert.Equal(new DBObjectCreate(Offline("A"), DBCreateOptions.CreateAlways).GetHashCode(), new DBObjectCreate(Offline("A"), DBCreateOptions.CreateAlways).GetHashCode());
             Assert.NotEqual(new DBObjectCreate(Offline("A"), DBCreateOptions.CreateAlways), new DBObjectCreate(Offline("A"), DBCreateOptions.NeverCreate));
+            Assert.Equal(new DBObjectCreate(), new DBObjectCreate());
+            Assert.Equal(new DBObjectCreate().GetHashCode(), new DBObjectCreate().GetHashCode());
         }
 
         [Fact]

@@ -70,7 +70,7 @@ namespace Evdanix.Common.DBReflector
 		{
 			get 
 			{
-				if( _Id <= 0 )
+				if( _Id <= 0 && DBObjectHelper != null )
 				{
 					_Id = DBObjectHelper.PopulateId(this);
 				}

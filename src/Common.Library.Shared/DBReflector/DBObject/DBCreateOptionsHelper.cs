@@ -87,7 +87,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
 				case DBCreateOptions.NeverCreate:
 					return DBCreateOptionsStrings.NeverCreateHuman;
 				default:
-					return DBCreateOptionsStrings.NeverCreateHuman;
+					return DBCreateOptionsStrings.UndefinedHuman;
 			}
 		}
 	}

@@ -33,7 +33,7 @@ namespace Evdanix.Common.DBReflector
                 this.Remove(dbObject);
                 return List.Add(dbObject);
             }
-            return 0;
+            return -1;
         }
 
         public bool Contains(IDBObject dbObject)

@@ -42,7 +42,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
 		/// <returns></returns>
 		public override int GetHashCode()
 		{
-			return DBObject.GetHashCode() + CreateOptions.GetHashCode();
+			return (DBObject == null ? 0 : DBObject.GetHashCode()) + CreateOptions.GetHashCode();
 		}
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
 				DBCreateOptions optionsOne = creater.CreateOptions;
 
 				// compare this object with the supplied one
-				if( DBObject.Equals(objOne)
+				if( object.Equals(DBObject, objOne)
 					&& CreateOptions.Equals(optionsOne) )
 				{
 					return true;

@@ -56,7 +56,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
 		{	 
 			for( int i = 0; i < List.Count; i++ )
 			{
-				if( this[i].DBObject.Equals(dbObject) ){ return i; }
+				if( object.Equals(this[i].DBObject, dbObject) ){ return i; }
 			}
 			return -1;
 		}

@@ -48,6 +48,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
 	            obj.id			as [Id]
             FROM INFORMATION_SCHEMA.ROUTINES rout
             join sysobjects obj on obj.name=rout.ROUTINE_NAME
+            WHERE rout.ROUTINE_TYPE='PROCEDURE'
 
             /*
             SELECT
@@ -395,9 +396,9 @@ namespace Evdanix.Common.DBReflector.DataAccess
 					            RAISERROR('ERROR',15,1,1,1,1)*/
 
 			            END
-            IF @type='error'
+            IF @typeCode='error'
             BEGIN
-	            RAISERROR ('Unrecognized objec type:  %s',10,1,@Type);
+	            RAISERROR ('Unrecognized objec type:  %s',16,1,@Type);
             end
 
             SELECT id				as [id]

@@ -35,7 +35,8 @@ namespace Evdanix.Common.DBReflector.DataAccess
 		            begin
 			            Declare @ErrorMessage varchar(500)
 			            Set @ErrorMessage = 'Dropping of database object type [' + @Type + '] Not supported'
-			            RaisError(@ErrorMessage,10,1,@Type)
+			            RaisError(@ErrorMessage,16,1,@Type)
+			            return
 		            end
 
 		            EXEC (@DropSql)
@@ -106,7 +107,7 @@ namespace Evdanix.Common.DBReflector.DataAccess
 			            END
             IF @typeCode='error'
             BEGIN
-	            RAISERROR ('Unrecognized objec type:  %s',10,1,@Type);
+	            RAISERROR ('Unrecognized objec type:  %s',16,1,@Type);
             end
 
             SELECT id				as [id]
